@@ -181,6 +181,7 @@ namespace NationalInstruments.CEIP.SettingsUI
 
         void SetLanguage(CultureInfo cultureInfo)
         {
+            Properties.Resources.Culture = cultureInfo;
         }
 
         /// <summary>
