@@ -55,6 +55,8 @@ namespace NationalInstruments.CEIP.SettingsUI
                     return;
                 }
 
+                UDCSetting.CreateRegEntries();
+
                 // Maps the two-letter language of the current culture to the culture the dialog
                 // uses, for example de to de-DE; see GetCultureInfo.
                 _countryLangMap.Add("zh", "zh-CHS");

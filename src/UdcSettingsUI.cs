@@ -158,12 +158,13 @@ namespace NationalInstruments.CEIP.SettingsUI
         /// <summary>
         /// The designer's DialogResult.Cancel on this button is applied before this handler, so the
         /// value set here wins. In single-button mode without a volume licence it returns OK, so
-        /// Main stores the pick; None then Disabled gives OK and a write of false.
+        /// Main stores the pick; None then Disabled gives OK and a write of false. Closing is
+        /// allowed first: setting DialogResult on a modal form may already try to close it.
         /// </summary>
         void CancelButton1_Click(object sender, EventArgs e)
         {
-            DialogResult = this.VLADialog || !this.SingleButtongUI ? DialogResult.Cancel : DialogResult.OK;
             AllowClosing = true;
+            DialogResult = this.VLADialog || !this.SingleButtongUI ? DialogResult.Cancel : DialogResult.OK;
             Close();
         }
 

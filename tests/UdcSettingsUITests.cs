@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using NationalInstruments.CEIP.SettingsUI.Properties;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace NationalInstruments.CEIP.SettingsUI.Tests
 {
     public class UdcSettingsUITests
@@ -38,19 +36,23 @@ namespace NationalInstruments.CEIP.SettingsUI.Tests
         {
             using (var form = new UdcSettingsUI(UDCState.None, false, English, ""))
             {
-                form.Show();
                 var button = Find<Button>(form, "CancelButton1");
-                Assert.False(Find<Button>(form, "OKButton1").Visible);
-                Assert.False(button.Enabled);
+                bool oneButton = false, enabledBeforePick = true, refusedClose = false;
+                form.Shown += (sender, e) =>
+                {
+                    oneButton = button.Visible && !Find<Button>(form, "OKButton1").Visible;
+                    enabledBeforePick = button.Enabled;
+                    form.Close();
+                    refusedClose = form.Visible;
+                    Find<RadioButton>(form, "radioButtonNo").PerformClick();
+                    button.PerformClick();
+                };
 
-                form.Close();
-                Assert.True(form.Visible);
-
-                Find<RadioButton>(form, "radioButtonYes").PerformClick();
-                Assert.True(button.Enabled);
-                button.PerformClick();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-                Assert.Equal(UDCState.Enabled, form.UdcState);
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+                Assert.True(oneButton);
+                Assert.False(enabledBeforePick);
+                Assert.True(refusedClose);
+                Assert.Equal(UDCState.Disabled, form.UdcState);
             }
         }
 
