@@ -24,7 +24,7 @@ namespace NationalInstruments.CEIP.SettingsUI.Tests
             File.Delete(_settingsFile);
         }
 
-        private static UIStyle Process(params string[] options)
+        private static UIStyle CommandLine(params string[] options)
         {
             var args = new ArrayList { "Program.exe" };
             args.AddRange(options);
@@ -37,7 +37,7 @@ namespace NationalInstruments.CEIP.SettingsUI.Tests
         private static void Run(string options)
         {
             var start = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\" " + options) { UseShellExecute = false };
-            using (var program = System.Diagnostics.Process.Start(start))
+            using (var program = Process.Start(start))
             {
                 Assert.True(program.WaitForExit(60000));
                 Assert.Equal(0, program.ExitCode);
@@ -58,12 +58,12 @@ namespace NationalInstruments.CEIP.SettingsUI.Tests
         [Fact]
         public void InstallerLaunchPromptsOnlyWhenNothingIsStoredAndModeIsNotOne()
         {
-            Assert.Equal(UIStyle.InstallerUI, Process("-metalaunched", "-clientId", "A"));
-            Assert.Equal(UIStyle.NoUI, Process("-metalaunched", "-mode", "1", "-clientId", "A"));
+            Assert.Equal(UIStyle.InstallerUI, CommandLine("-metalaunched", "-clientId", "A"));
+            Assert.Equal(UIStyle.NoUI, CommandLine("-metalaunched", "-mode", "1", "-clientId", "A"));
 
             UDCSetting.SetUDCEnabled("A", true);
-            Assert.Equal(UIStyle.NoUI, Process("-metalaunched", "-clientId", "A"));
-            Assert.Equal(UIStyle.InstallerUI, Process("-metalaunched", "-clientId", "B"));
+            Assert.Equal(UIStyle.NoUI, CommandLine("-metalaunched", "-clientId", "A"));
+            Assert.Equal(UIStyle.InstallerUI, CommandLine("-metalaunched", "-clientId", "B"));
         }
 
         [Fact]
@@ -79,7 +79,7 @@ namespace NationalInstruments.CEIP.SettingsUI.Tests
         [Fact]
         public void NonNumericLocaleYieldsNoUI()
         {
-            Assert.Equal(UIStyle.NoUI, Process("-locale", "seven"));
+            Assert.Equal(UIStyle.NoUI, CommandLine("-locale", "seven"));
         }
     }
 }
