@@ -54,10 +54,10 @@ namespace NationalInstruments.CEIP.SettingsUI
 		[DllImport(_nativeLibraryName, CallingConvention=CallingConvention.Cdecl, CharSet=CharSet.Ansi)]
         public static extern void UDCCoreWriteSetting(string clientId, string name, string value);
 
-		[DllImport("user32.dll", CallingConvention=CallingConvention.Cdecl, CharSet=CharSet.Ansi)]
+		[DllImport("user32.dll", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Ansi)]
 		static extern bool SetForegroundWindow(IntPtr hWnd);
 
-		[DllImport("user32.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+		[DllImport("user32.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
 		public static extern bool IsWindow(IntPtr hWnd);
         
         /// <summary>
