@@ -23,7 +23,7 @@ namespace NationalInstruments.CEIP.SettingsUI
         public UDCState UdcState = UDCState.None;
         private bool VLADialog;
         private string UdcUrl;
-        private bool SingleButtongUI = false;
+        private bool SingleButtonUI = false;
         private bool AllowClosing = false;
         private string ClientName;
 
@@ -49,7 +49,6 @@ namespace NationalInstruments.CEIP.SettingsUI
             //
             InitializeComponent();
 
-            Icon Udcicon = SystemIcons.Question;
             this.UdcUrl = Properties.Resources.SETTINGS_URL_LINK;
             this.MoreInfoLink.Text = Properties.Resources.SETTINGS_URL_TEXT;
             this.Text = (ClientName != "" ? (ClientName + ":") : "") + Properties.Resources.SETTINGS_DIALOG_TITLE;
@@ -78,10 +77,10 @@ namespace NationalInstruments.CEIP.SettingsUI
                 this.StandardTextStart.Text = Properties.Resources.SETTINGS_CONTENT_STD_TEXT_START;
             }
 
-            this.SingleButtongUI = this.UdcState == UDCState.None;
+            this.SingleButtonUI = this.UdcState == UDCState.None;
 
             this.AllowClosing = true;
-            if (this.SingleButtongUI)
+            if (this.SingleButtonUI)
             {
                 // The remaining button is relabelled OK and stays disabled until a radio is
                 // picked. Under a volume licence it is enabled at once, since nothing can be
@@ -133,7 +132,7 @@ namespace NationalInstruments.CEIP.SettingsUI
         void radioButtonNo_CheckedChanged(object sender, EventArgs e)
         {
             UdcState = UDCState.Disabled;
-            if (this.SingleButtongUI)
+            if (this.SingleButtonUI)
             {
                 this.CancelButton1.Enabled = true;
             }
@@ -142,7 +141,7 @@ namespace NationalInstruments.CEIP.SettingsUI
         void radioButtonYes_CheckedChanged(object sender, EventArgs e)
         {
             UdcState = UDCState.Enabled;
-            if (this.SingleButtongUI)
+            if (this.SingleButtonUI)
             {
                 this.CancelButton1.Enabled = true;
             }
@@ -164,7 +163,7 @@ namespace NationalInstruments.CEIP.SettingsUI
         void CancelButton1_Click(object sender, EventArgs e)
         {
             AllowClosing = true;
-            DialogResult = this.VLADialog || !this.SingleButtongUI ? DialogResult.Cancel : DialogResult.OK;
+            DialogResult = this.VLADialog || !this.SingleButtonUI ? DialogResult.Cancel : DialogResult.OK;
             Close();
         }
 
@@ -174,7 +173,7 @@ namespace NationalInstruments.CEIP.SettingsUI
         /// </summary>
         void UdcSettingsUI_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (this.SingleButtongUI && !AllowClosing)
+            if (this.SingleButtonUI && !AllowClosing)
             {
                 e.Cancel = true; // can't close
             }
