@@ -75,7 +75,7 @@ namespace NationalInstruments.CEIP.SettingsUI
             try
             {
 				// Read from core
-				isVLA = UDCCoreGetVLAValue() == 1 ? true : false;
+				isVLA = UDCCoreGetVLAValue() == 1;
             }
             catch (Exception exc)
             {
@@ -115,7 +115,7 @@ namespace NationalInstruments.CEIP.SettingsUI
             try
             {
                 // Read from core
-                enabledSet = (UDCCoreIsEnabledForClient(clientId) == 1 ? true : false);
+                enabledSet = (UDCCoreIsEnabledForClient(clientId) == 1);
             }
             catch (Exception exc)
             {
@@ -168,7 +168,7 @@ namespace NationalInstruments.CEIP.SettingsUI
             var readString = new StringBuilder(256);
             try
             {
-				UDCCoreReadSetting(String.Empty, key, readString, 256);
+				UDCCoreReadSetting(String.Empty, key, readString, readString.Capacity);
 			}
             catch (Exception exc)
             {
@@ -199,9 +199,9 @@ namespace NationalInstruments.CEIP.SettingsUI
         {
             try
             {
-                var currentInstanceValues = Process.GetCurrentProcess().MainModule.FileName;
-                var processName = Path.GetFileNameWithoutExtension(currentInstanceValues);
-                var allProcesses = System.Diagnostics.Process.GetProcessesByName(processName);
+                var currentExecutablePath = Process.GetCurrentProcess().MainModule.FileName;
+                var processName = Path.GetFileNameWithoutExtension(currentExecutablePath);
+                var allProcesses = Process.GetProcessesByName(processName);
                 if (allProcesses.Length == 2)
                 {
                     if (IsWindow(allProcesses[0].MainWindowHandle))
