@@ -168,12 +168,12 @@ namespace NationalInstruments.CEIP.SettingsUI
                 _clientId = GetArgValue(args, CLIENT_ID);
                 _clientDisplayName = GetArgValue(args, CLIENT_NAME);
 
-                int enableIndex = args.IndexOf(ENABLE_CEIP_STR);
+                int optionIndex = args.IndexOf(ENABLE_CEIP_STR);
                 // The value must follow the option. A first character '0' turns sharing on and
                 // anything else turns it off, so "-NICEIPNOSEND 0" enables.
-                if (enableIndex != -1 && enableIndex < args.Count - 1)
+                if (optionIndex != -1 && optionIndex < args.Count - 1)
                 {
-                    bool onOffState = (args[enableIndex + 1] as string)[0] == '0';
+                    bool onOffState = (args[optionIndex + 1] as string)[0] == '0';
                     UDCSetting.SetUDCEnabled(_clientId, onOffState);
                 }
                 else if (args.Contains(INSTALL_MODE_STR))
@@ -181,10 +181,10 @@ namespace NationalInstruments.CEIP.SettingsUI
                     // This is an installer launch. It prompts only when -mode is not followed by a
                     // value starting with '1' and no choice is stored yet; otherwise it stays
                     // silent.
-                    enableIndex = args.IndexOf(SPEC_FILE_MODE_STR);
-                    bool onOffState = (enableIndex != -1 && enableIndex < args.Count - 1 && (args[enableIndex + 1] as string)[0] == '1');
+                    optionIndex = args.IndexOf(SPEC_FILE_MODE_STR);
+                    bool silentMode = (optionIndex != -1 && optionIndex < args.Count - 1 && (args[optionIndex + 1] as string)[0] == '1');
 
-                    if (onOffState == false)
+                    if (silentMode == false)
                     {
                         if (UDCSetting.CheckIfAlreadySet(_clientId) == false)
                         {                        
@@ -199,10 +199,10 @@ namespace NationalInstruments.CEIP.SettingsUI
 
                 // This is read in every mode. For example, "-locale 9," has its comma stripped,
                 // maps 9 to en-US, and stores that for later runs.
-                enableIndex = args.IndexOf(CULTURE_STR);
-                if (enableIndex != -1 && enableIndex < args.Count - 1)
+                optionIndex = args.IndexOf(CULTURE_STR);
+                if (optionIndex != -1 && optionIndex < args.Count - 1)
                 {
-                    string langCode = (args[enableIndex + 1] as string);
+                    string langCode = (args[optionIndex + 1] as string);
                     if (langCode[langCode.Length - 1] == ',') // strip a trailing ','
                     {
                         langCode = langCode.Substring(0, langCode.Length - 1);
